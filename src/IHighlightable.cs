@@ -1,0 +1,4 @@
+public interface IHighlightable
+{
+    void SetHighlight(bool active);
+}

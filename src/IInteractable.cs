@@ -1,0 +1,7 @@
+using Unity.Netcode;
+
+public interface IInteractable
+{
+    string GetInteractionText();
+    void Interact(NetworkObject interactor);
+}

@@ -1,0 +1,7 @@
+public interface IPriceable
+{
+    float CurrentPrice { get; }
+    float GetBasePrice();
+    float GetWholesalePrice();
+    void SetPriceServerRpc(float newPrice);
+}
