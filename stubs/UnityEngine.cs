@@ -281,7 +281,16 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public Vector3 center, size = Vector3.one;
-        public Bounds bounds => new(transform.TransformPoint(center), size);
+        public Bounds bounds
+        {
+            get
+            {
+                Quaternion r = transform.rotation;
+                Vector3 e = size * 0.5f;
+                N.Vector3 extents = N.Vector3.Abs(r * new Vector3(e.x, 0, 0)) + N.Vector3.Abs(r * new Vector3(0, e.y, 0)) + N.Vector3.Abs(r * new Vector3(0, 0, e.z));
+                return new(transform.TransformPoint(center), (Vector3)extents * 2);
+            }
+        }
     }
     public class BoxCollider : Collider { }
     public class Renderer : Component { }
