@@ -12,18 +12,12 @@ public class BoxItem : PickupableItem
     public bool IsOpen => _isOpen.Value;
     public int Count => _count.Value;
 
-    /// <summary>
-    /// Called on the server before the box is spawned.
-    /// </summary>
     public void InitializeBox(ProductItem productPrefab, int quantity)
     {
         _productPrefab = productPrefab;
         _count.Value = quantity;
     }
 
-    /// <summary>
-    /// The product the box would give next, or null once it is empty.
-    /// </summary>
     public ProductItem PeekItem()
     {
         return _count.Value > 0 ? _productPrefab : null;

@@ -27,9 +27,6 @@ public class CheckoutCounter : NetworkBehaviour
         _spawner = spawner;
     }
 
-    /// <summary>
-    /// Server: false while another customer is being served.
-    /// </summary>
     public bool TryStartCheckout(Customer customer, ProductItem product)
     {
         if (_currentCustomer != null) return false;

@@ -19,9 +19,6 @@ public class ProductItem : PickupableItem
     public float WholesalePrice => _wholesalePrice;
     public bool IsShelved => _isShelved.Value;
 
-    /// <summary>
-    /// The placing client lets go of the product at once; the server's placement follows.
-    /// </summary>
     public void LocalPredictShelf()
     {
         _currentInteractor = null;

@@ -35,9 +35,6 @@ public class ShelfPricingUI : MonoBehaviour
         _player.SetUIMode(true);
     }
 
-    /// <summary>
-    /// Text that is no number keeps the panel open for another try.
-    /// </summary>
     public void Confirm()
     {
         if (_shelf == null) return;

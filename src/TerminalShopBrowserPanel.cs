@@ -22,9 +22,6 @@ public class TerminalShopBrowserPanel : MonoBehaviour
         _backButton.onClick.AddListener(terminal.ShowDesktop);
     }
 
-    /// <summary>
-    /// One row per catalog product; each click on a row adds one box of it to the cart.
-    /// </summary>
     public void Show()
     {
         foreach (Button row in _rows)

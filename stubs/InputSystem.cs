@@ -15,11 +15,9 @@ namespace UnityEngine.InputSystem
 
         public struct CallbackContext { }
         public event Action<CallbackContext> started, performed, canceled;
-        public string name { get; }
 
         public InputAction(string name = null, string binding = null)
         {
-            this.name = name;
             _binding = binding;
             All.Add(this);
         }
@@ -27,7 +25,6 @@ namespace UnityEngine.InputSystem
         public void Enable() => _enabled = true;
         public void Disable() => _enabled = false;
         public TValue ReadValue<TValue>() where TValue : struct => _enabled && _value is TValue v ? v : default;
-        public bool IsPressed() => _enabled && _value is float f && f > 0;
 
         /// <summary>The device side: a control changes and every enabled action bound to it reacts.</summary>
         public static void Set(string binding, object value)

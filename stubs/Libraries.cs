@@ -44,7 +44,7 @@ namespace MoreMountains.Tools
     /// <summary>A sound manager that lives across scenes; each clip plays on an AudioSource of its own.</summary>
     public class MMSoundManager : MonoBehaviour
     {
-        public enum MMSoundManagerTracks { Sfx, Music, UI, Master, Other }
+        public enum MMSoundManagerTracks { Music }
         public static MMSoundManager Instance { get; private set; }
 
         private void Awake()

@@ -99,8 +99,6 @@ namespace Unity.Netcode
         public static NetworkManager Singleton { get; private set; }
         public bool IsServer { get; private set; }
         public bool IsClient { get; private set; }
-        public bool IsHost => IsServer && IsClient;
-        public bool IsConnectedClient => IsServer;
         public ulong LocalClientId => 0;
         public NetworkClient LocalClient { get; } = new();
         public NetworkSpawnManager SpawnManager { get; } = new();
@@ -134,15 +132,15 @@ namespace Unity.Netcode
 
         IEnumerable<NetworkBehaviour> Behaviours() => GetComponentsInChildren<NetworkBehaviour>().Where(b => b.NetworkObject == this);
 
-        public void Spawn(bool destroyWithScene = false) => SpawnWithOwnership(0);
+        public void Spawn(bool destroyWithScene = false) => Spawn(0);
 
         public void SpawnAsPlayerObject(ulong clientId, bool destroyWithScene = false)
         {
-            SpawnWithOwnership(clientId);
+            Spawn(clientId);
             if (clientId == NetworkManager.Singleton.LocalClientId) NetworkManager.Singleton.LocalClient.PlayerObject = this;
         }
 
-        public void SpawnWithOwnership(ulong clientId)
+        void Spawn(ulong clientId)
         {
             if (IsSpawned) return;
             NetworkSpawnManager spawns = NetworkManager.Singleton.SpawnManager;
@@ -184,8 +182,6 @@ namespace Unity.Netcode
         public NetworkManager NetworkManager => NetworkManager.Singleton;
         public bool IsSpawned => NetworkObject != null && NetworkObject.IsSpawned;
         public bool IsServer => NetworkManager.Singleton != null && NetworkManager.Singleton.IsServer;
-        public bool IsClient => NetworkManager.Singleton != null && NetworkManager.Singleton.IsClient;
-        public bool IsHost => IsServer && IsClient;
         public bool IsOwner => IsSpawned && NetworkObject.IsOwner;
         public virtual void OnNetworkSpawn() { }
         public virtual void OnNetworkDespawn() { }

@@ -21,8 +21,6 @@ namespace UnityEngine
         public Vector2(float x, float y) { this.x = x; this.y = y; }
         public static Vector2 zero => default;
         public static Vector2 operator *(Vector2 a, float d) => new(a.x * d, a.y * d);
-        public static bool operator ==(Vector2 a, Vector2 b) => a.x == b.x && a.y == b.y;
-        public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
     }
 
     public struct Vector3
@@ -30,6 +28,7 @@ namespace UnityEngine
         public float x, y, z;
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
         public static implicit operator N.Vector3(Vector3 v) => new(v.x, v.y, v.z);
+        public float this[int i] => i == 0 ? x : i == 1 ? y : z;
         public static implicit operator Vector3(N.Vector3 v) => new(v.X, v.Y, v.Z);
         public static Vector3 zero => default;
         public static Vector3 one => new(1, 1, 1);
@@ -40,22 +39,17 @@ namespace UnityEngine
         public Vector3 normalized => magnitude > 1e-5f ? N.Vector3.Normalize(this) : zero;
         public static Vector3 operator +(Vector3 a, Vector3 b) => (N.Vector3)a + (N.Vector3)b;
         public static Vector3 operator -(Vector3 a, Vector3 b) => (N.Vector3)a - (N.Vector3)b;
-        public static Vector3 operator -(Vector3 a) => -(N.Vector3)a;
         public static Vector3 operator *(Vector3 a, float d) => (N.Vector3)a * d;
-        public static Vector3 operator *(float d, Vector3 a) => (N.Vector3)a * d;
         public static Vector3 operator /(Vector3 a, float d) => (N.Vector3)a / d;
         public static bool operator ==(Vector3 a, Vector3 b) => (a - b).magnitude < 1e-5f;
         public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
         public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => N.Vector3.Lerp(a, b, Mathf.Clamp01(t));
-        public static Vector3 Min(Vector3 a, Vector3 b) => N.Vector3.Min(a, b);
-        public static Vector3 Max(Vector3 a, Vector3 b) => N.Vector3.Max(a, b);
         public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDelta)
         {
             Vector3 d = target - current;
             return d.magnitude <= maxDelta ? target : current + d.normalized * maxDelta;
         }
-        public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
     }
 
     public struct Quaternion
@@ -129,7 +123,7 @@ namespace UnityEngine
         public static void OpenURL(string url) => Debug.Log("Open URL: " + url);
     }
 
-    public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorLockMode { None, Locked }
     public static class Cursor
     {
         public static CursorLockMode lockState { get; set; }
@@ -327,8 +321,7 @@ namespace UnityEngine
                 float near = 0, far = maxDistance;
                 for (int i = 0; i < 3; i++)
                 {
-                    float o = i == 0 ? origin.x : i == 1 ? origin.y : origin.z, d = i == 0 ? direction.x : i == 1 ? direction.y : direction.z;
-                    float lo = i == 0 ? b.min.x : i == 1 ? b.min.y : b.min.z, hi = i == 0 ? b.max.x : i == 1 ? b.max.y : b.max.z;
+                    float o = origin[i], d = direction[i], lo = b.min[i], hi = b.max[i];
                     if (MathF.Abs(d) < 1e-6f) { if (o < lo || o > hi) far = -1; continue; }
                     float t1 = (lo - o) / d, t2 = (hi - o) / d;
                     near = MathF.Max(near, MathF.Min(t1, t2));
@@ -554,7 +547,6 @@ namespace UnityEngine.SceneManagement
         internal string _scene;
         public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public bool isDone { get; internal set; }
     }
 
     public static class SceneManager
@@ -589,8 +581,6 @@ namespace UnityEngine.SceneManagement
                 if (!op.allowSceneActivation) continue;
                 Pending.Remove(op);
                 LoadScene(op._scene);
-                op.progress = 1;
-                op.isDone = true;
             }
         }
     }
