@@ -105,8 +105,8 @@ public static class SampleScene
                 "_rowPrefab", Button("ProductRow", null, "", true), "_cartText", Text<TextMeshProUGUI>("Cart", browser),
                 "_buyButton", Button("BuyButton", browser, "Купить"), "_backButton", Button("BackButton", browser, "Назад")));
 
-        DisplayShelf zoneShelf = Shelf("Shelf1", new Vector3(-4f, 0.8f, 4f), false);
-        Shelf("Shelf2", new Vector3(4f, 0.8f, 4f), false).transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+        DisplayShelf zoneShelf = Shelf("Shelf1", new Vector3(-4f, 0f, 4f), false);
+        Shelf("Shelf2", new Vector3(4f, 0f, 4f), false).transform.rotation = Quaternion.Euler(0f, 90f, 0f);
         zoneShelf.transform.rotation = Quaternion.Euler(0f, -90f, 0f);
 
         GameObject aquarium = Interactable("Aquarium", new Vector3(0f, 0.75f, -4f), new Vector3(1.5f, 1f, 0.8f));
@@ -151,12 +151,13 @@ public static class SampleScene
     private static DisplayShelf Shelf(string name, Vector3 position, bool asset)
     {
         GameObject shelf = Interactable(name, position, new Vector3(1.5f, 1.6f, 0.5f), null, asset);
+        Set(shelf.GetComponent<BoxCollider>(), "center", new Vector3(0f, 0.8f, 0f));
         var spots = new Transform[4];
         for (int i = 0; i < spots.Length; i++)
         {
-            spots[i] = Make($"Spot{i}", shelf.transform, new Vector3(-0.55f + 0.37f * i, 0.1f, -0.4f)).transform;
+            spots[i] = Make($"Spot{i}", shelf.transform, new Vector3(-0.55f + 0.37f * i, 0.9f, -0.4f)).transform;
         }
 
-        return Add<DisplayShelf>(shelf, "_itemSpots", spots, "_priceText", Text<TextMeshPro>($"{name}Price", shelf.transform, "", new Vector3(0f, -0.3f, -0.3f)));
+        return Add<DisplayShelf>(shelf, "_itemSpots", spots, "_priceText", Text<TextMeshPro>($"{name}Price", shelf.transform, "", new Vector3(0f, 0.5f, -0.3f)));
     }
 }
