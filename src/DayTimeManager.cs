@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using Unity.Netcode;
 using UnityEngine;
 
@@ -37,13 +39,10 @@ public class DayTimeManager : NetworkBehaviour
 
     private void StartNewDay()
     {
-        foreach (Aquarium aquarium in FindObjectsByType<Aquarium>(FindObjectsSortMode.None))
+        foreach (FishBehaviour fish in AllFish())
         {
-            foreach (FishItem fish in aquarium.GetStoredFish())
-            {
-                fish.FishBehaviour.ResetDay();
-                fish.FishBehaviour.MakeHungry();
-            }
+            fish.ResetDay();
+            fish.MakeHungry();
         }
     }
 
@@ -56,12 +55,16 @@ public class DayTimeManager : NetworkBehaviour
     [ServerRpc(RequireOwnership = false)]
     public void MakeAllFishHungryServerRpc()
     {
-        foreach (Aquarium aquarium in FindObjectsByType<Aquarium>(FindObjectsSortMode.None))
+        foreach (FishBehaviour fish in AllFish())
         {
-            foreach (FishItem fish in aquarium.GetStoredFish())
-            {
-                fish.FishBehaviour.MakeHungry();
-            }
+            fish.MakeHungry();
         }
+    }
+
+    private static IEnumerable<FishBehaviour> AllFish()
+    {
+        return FindObjectsByType<Aquarium>(FindObjectsSortMode.None)
+            .SelectMany(aquarium => aquarium.GetStoredFish())
+            .Select(fish => fish.FishBehaviour);
     }
 }

@@ -87,7 +87,7 @@ public class PlayerInteractor : NetworkBehaviour
 
         if (_controller.IsUIMode)
         {
-            SetCurrent(null);
+            SetCurrent(null, null);
             return;
         }
 
@@ -103,16 +103,22 @@ public class PlayerInteractor : NetworkBehaviour
             target = hit.collider.GetComponentInParent<IInteractable>();
         }
 
-        SetCurrent(target != null && !string.IsNullOrEmpty(target.GetInteractionText()) ? target : null);
+        string text = target?.GetInteractionText();
+        if (string.IsNullOrEmpty(text))
+        {
+            target = null;
+            text = null;
+        }
+
+        SetCurrent(target, text);
     }
 
     /// <summary>
     /// Publishes the aimed interactable again whenever it or its text changes, and moves the outline
     /// to it.
     /// </summary>
-    private void SetCurrent(IInteractable target)
+    private void SetCurrent(IInteractable target, string text)
     {
-        string text = target?.GetInteractionText();
         if (target == _current && text == _currentText) return;
 
         if (target != _current)
