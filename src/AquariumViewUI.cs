@@ -153,5 +153,6 @@ public class AquariumViewUI : MonoBehaviour
     private void OnDestroy()
     {
         _inputActions?.Player.Disable();
+        _inputActions?.Dispose();
     }
 }

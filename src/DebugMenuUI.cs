@@ -19,8 +19,7 @@ public class DebugMenuUI : MonoBehaviour
         _inputActions = new InputSystem_Actions();
         _inputActions.Player.Enable();
 
-        // The lambda is never unsubscribed; only disabling the action map in OnDestroy stops
-        // further toggles.
+        // The lambda is never unsubscribed; disposing the actions in OnDestroy releases it.
         _inputActions.Player.DebugMenu.performed += _ => Toggle();
 
         _closeButton.OnClickAsObservable()
@@ -72,10 +71,11 @@ public class DebugMenuUI : MonoBehaviour
     }
 
     /// <summary>
-    /// Disables the map created in Initialize; skipped if Initialize never ran.
+    /// Disables and disposes the actions created in Initialize; skipped if Initialize never ran.
     /// </summary>
     private void OnDestroy()
     {
         _inputActions?.Player.Disable();
+        _inputActions?.Dispose();
     }
 }

@@ -7,6 +7,12 @@ public class InputSystem_Actions
 {
     public PlayerActions Player { get; } = new PlayerActions();
 
+    /// <summary>Releases the actions and their handlers, as destroying the generated asset does.</summary>
+    public void Dispose()
+    {
+        foreach (InputAction action in Player.All) action.Dispose();
+    }
+
     public class PlayerActions
     {
         public InputAction Move { get; } = new InputAction("Move", "<Keyboard>/wasd");
@@ -16,7 +22,7 @@ public class InputSystem_Actions
         public InputAction SecondAction { get; } = new InputAction("SecondAction", "<Mouse>/rightButton");
         public InputAction DebugMenu { get; } = new InputAction("DebugMenu", "<Keyboard>/f1");
 
-        private InputAction[] All => new[] { Move, Look, Interact, Attack, SecondAction, DebugMenu };
+        internal InputAction[] All => new[] { Move, Look, Interact, Attack, SecondAction, DebugMenu };
 
         public void Enable()
         {

@@ -151,7 +151,7 @@ public class PickupableItem : NetworkBehaviour, IInteractable
     public virtual void Throw(Vector3 direction, float force)
     {
         // The owner applies the impulse locally right away instead of waiting for the round trip;
-        // ThrowClientRpc skips the owner so the force is not added twice.
+        // ThrowClientRpc skips the thrower so the force is not added twice.
         if (IsOwner)
         {
             _itemMotion?.Cancel();
@@ -169,19 +169,20 @@ public class PickupableItem : NetworkBehaviour, IInteractable
     protected virtual void ThrowServerRpc(Vector3 direction, float force)
     {
         _isHeld.Value = false;
+        ulong throwerId = OwnerClientId;
         NetworkObject.RemoveOwnership();
         // With worldPositionStays true the item leaves the hold point where it visibly was, so the
         // throw starts from the hand rather than from the parent's origin.
         NetworkObject.TryRemoveParent(true); 
-        ThrowClientRpc(direction, force);
+        ThrowClientRpc(direction, force, throwerId);
     }
 
     [ClientRpc]
-    protected virtual void ThrowClientRpc(Vector3 direction, float force)
+    protected virtual void ThrowClientRpc(Vector3 direction, float force, ulong throwerId)
     {
         _throwFeedback?.PlayFeedbacks();
         
-        if (!IsOwner && _rigidbody != null)
+        if (NetworkManager.LocalClientId != throwerId && _rigidbody != null)
         {
             _rigidbody.isKinematic = false;
             _rigidbody.AddForce(direction * force, ForceMode.Impulse);

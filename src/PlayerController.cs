@@ -71,5 +71,6 @@ public class PlayerController : NetworkBehaviour
     private void OnDestroy()
     {
         _inputActions?.Player.Disable();
+        _inputActions?.Dispose();
     }
 }

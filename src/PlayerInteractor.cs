@@ -192,5 +192,6 @@ public class PlayerInteractor : NetworkBehaviour
     private void OnDestroy()
     {
         _inputActions?.Player.Disable();
+        _inputActions?.Dispose();
     }
 }

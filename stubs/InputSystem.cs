@@ -24,6 +24,7 @@ namespace UnityEngine.InputSystem
 
         public void Enable() => _enabled = true;
         public void Disable() => _enabled = false;
+        public void Dispose() => All.Remove(this);
         public TValue ReadValue<TValue>() where TValue : struct => _enabled && _value is TValue v ? v : default;
 
         /// <summary>The device side: a control changes and every enabled action bound to it reacts.</summary>
