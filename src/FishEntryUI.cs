@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Префаб строки списка рыбок в <see cref="AquariumUI"/>:
+/// Префаб строки списка рыбок в <see cref="AquariumViewUI"/>:
 /// подпись с именем и кнопка «Усыпить и забрать».
 /// </summary>
 public class FishEntryUI : MonoBehaviour

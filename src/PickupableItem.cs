@@ -104,14 +104,14 @@ public class PickupableItem : NetworkBehaviour, IInteractable
                 // Captures the visual child's world pose before reparenting; after the root snaps
                 // to the hold point, the motion plays from this old pose so the item glides
                 // instead of jumping.
-                var currentLocalPos = _itemMotion != null ? _itemMotion.transform.position : Vector3.zero;
-                var currentLocalRot = _itemMotion != null ? _itemMotion.transform.rotation : Quaternion.identity;
+                var currentWorldPos = _itemMotion != null ? _itemMotion.transform.position : Vector3.zero;
+                var currentWorldRot = _itemMotion != null ? _itemMotion.transform.rotation : Quaternion.identity;
                 
                 NetworkObject.TrySetParent(interactor.HoldPoint, false);
                 transform.localPosition = Vector3.zero;
                 transform.localRotation = Quaternion.identity;
                 
-                _itemMotion?.Play(currentLocalPos, currentLocalRot);
+                _itemMotion?.Play(currentWorldPos, currentWorldRot);
                 _pickFeedback?.PlayFeedbacks();
             }
         }
