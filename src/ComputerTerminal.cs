@@ -67,8 +67,7 @@ public class ComputerTerminal : NetworkBehaviour, IInteractable
     {
         if (!_isOccupied.Value)
         {
-            ulong clientId = interactor.OwnerClientId;
-            RequestUseServerRpc(clientId);
+            RequestUseServerRpc(interactor.OwnerClientId);
         }
     }
 
@@ -192,16 +191,14 @@ public class ComputerTerminal : NetworkBehaviour, IInteractable
         if (product.BoxQuantity <= 1)
         {
             GameObject loose = Instantiate(product.ProductPrefab.gameObject, spawnPosition, _deliveryPoint.rotation);
-            NetworkObject no = loose.GetComponent<NetworkObject>();
-            no.Spawn();
+            loose.GetComponent<NetworkObject>().Spawn();
         }
         else
         {
             GameObject boxGo = Instantiate(_boxPrefab.gameObject, spawnPosition, _deliveryPoint.rotation);
             BoxItem box = boxGo.GetComponent<BoxItem>();
             box.InitializeBox(product.ProductPrefab, product.BoxQuantity);
-            NetworkObject no = boxGo.GetComponent<NetworkObject>();
-            no.Spawn();
+            boxGo.GetComponent<NetworkObject>().Spawn();
         }
     }
 }
