@@ -6,7 +6,7 @@ using Object = UnityEngine.Object;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// One test a job of shared/PLAN.md, driving the game through the host's commands, then the rules they rest on.
+// One test a job, driving the game through the host's commands, then the rules they rest on.
 public class JobTests
 {
     static string Do(GameHost game, params string[] commands) => string.Concat(commands.Select(game.Run));
